@@ -1420,7 +1420,7 @@ namespace C1.Win.C1FlexGrid
 		public void RemoveRange(int index, int count)
 		{
 			for (int i = 0; i < count; i++)
-				_items.RemoveAt(index);
+				RemoveAt(index);
 			this.SetDirty();
 			this.NotifyViews(GridChangedTypeEnum.ColRemoved, index, -1);
 		}
