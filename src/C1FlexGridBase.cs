@@ -885,7 +885,7 @@ namespace C1.Win.C1FlexGrid
 		protected override void OnResize(EventArgs e)
 		{
 			base.OnResize(e);
-			if (_grid != null)
+			if (_vbar != null)
 				UpdateLayout();
 		}
 
