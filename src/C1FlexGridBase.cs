@@ -96,12 +96,27 @@ namespace C1.Win.C1FlexGrid
 		}
 
 		/// <summary>
-		/// Gets the grid's columns.
+		/// Gets the grid's columns, or sets their layout from a collection made with the public
+		/// <see cref="ColumnCollection"/> constructors.
 		/// </summary>
 		[C1Description("Cols", "Gets the collection of columns.")]
+		[TypeConverter(typeof(ColumnCollectionConverter))]
 		public ColumnCollection Cols
 		{
 			get { return _grid._cols; }
+			set
+			{
+				ColumnCollection cols = _grid._cols;
+				cols.Count = value.Count;
+				cols.Fixed = value.Fixed;
+				cols.Frozen = value.Frozen;
+				cols.MinSize = value.MinSize;
+				cols.MaxSize = value.MaxSize;
+				cols.DefaultSize = value.DefaultSize;
+				// the column definitions are parsed on the grid's own columns: a column of a
+				// collection with no grid has no index
+				cols.ParseString(value._colDef);
+			}
 		}
 
 		/// <summary>
