@@ -519,11 +519,11 @@ namespace C1.Win.C1FlexGrid
 			}
 			return str;
 		}
-		internal int IndexOfUnquoted(string str, string strFind)
+		internal static int IndexOfUnquoted(string str, string strFind)
 		{
 			return IndexOfUnquoted(str, strFind, 0);
 		}
-		internal int IndexOfUnquoted(string str, string strFind, int start)
+		internal static int IndexOfUnquoted(string str, string strFind, int start)
 		{
 			int pos = str.IndexOf(strFind, start);
 			while (pos > -1)
@@ -1564,7 +1564,7 @@ namespace C1.Win.C1FlexGrid
 				// brace is parsed as the column index. Entries whose index fails to parse or falls
 				// out of range are skipped.
 				int ib = str.IndexOf('{');
-				int ie = str.IndexOf('}');
+				int ie = Column.IndexOfUnquoted(str, "}");
 				if (ib < 0 || ie < 0)
 					break;
 
@@ -1579,8 +1579,8 @@ namespace C1.Win.C1FlexGrid
 					string col = str.Substring(ib+1, ie-ib-1).Trim();
 					this[i].ParseString(col);					
 				}
-				// Parsing continues after the first closing brace, so a closing brace inside a
-				// property value cuts that entry short.
+				// Parsing continues after the entry's closing brace; braces inside a quoted
+				// value, such as a Format "{0:N2}", are skipped.
 				str = str.Substring(ie+1);
 			}				
 
