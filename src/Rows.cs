@@ -419,12 +419,6 @@ namespace C1.Win.C1FlexGrid
 								// Tabs are replaced because the collection string uses a tab to
 								// end each column entry.
 								sv = sv.Replace('\t', ' ');
-								// An outer pair of quotes already in the value is dropped before
-								// requoting, so the value is not double-wrapped; GetColumnProperty
-								// removes one such pair when reading.
-								if (sv.Length > 1 && sv.StartsWith("\"") && sv.EndsWith("\""))
-									sv = sv.Substring(1, sv.Length - 2);
-
 								// Quotes inside the value are escaped so that the colons and
 								// semicolons inside it are skipped by IndexOfUnquoted when the
 								// text is read back.
