@@ -419,12 +419,6 @@ namespace C1.Win.C1FlexGrid
 								// Tabs are replaced because the collection string uses a tab to
 								// end each column entry.
 								sv = sv.Replace('\t', ' ');
-								// An outer pair of quotes already in the value is dropped before
-								// requoting, so the value is not double-wrapped; GetColumnProperty
-								// removes one such pair when reading.
-								if (sv.Length > 1 && sv.StartsWith("\"") && sv.EndsWith("\""))
-									sv = sv.Substring(1, sv.Length - 2);
-
 								// Quotes inside the value are escaped so that the colons and
 								// semicolons inside it are skipped by IndexOfUnquoted when the
 								// text is read back.
@@ -519,11 +513,11 @@ namespace C1.Win.C1FlexGrid
 			}
 			return str;
 		}
-		internal int IndexOfUnquoted(string str, string strFind)
+		internal static int IndexOfUnquoted(string str, string strFind)
 		{
 			return IndexOfUnquoted(str, strFind, 0);
 		}
-		internal int IndexOfUnquoted(string str, string strFind, int start)
+		internal static int IndexOfUnquoted(string str, string strFind, int start)
 		{
 			int pos = str.IndexOf(strFind, start);
 			while (pos > -1)
@@ -1564,7 +1558,7 @@ namespace C1.Win.C1FlexGrid
 				// brace is parsed as the column index. Entries whose index fails to parse or falls
 				// out of range are skipped.
 				int ib = str.IndexOf('{');
-				int ie = str.IndexOf('}');
+				int ie = Column.IndexOfUnquoted(str, "}");
 				if (ib < 0 || ie < 0)
 					break;
 
@@ -1579,8 +1573,8 @@ namespace C1.Win.C1FlexGrid
 					string col = str.Substring(ib+1, ie-ib-1).Trim();
 					this[i].ParseString(col);					
 				}
-				// Parsing continues after the first closing brace, so a closing brace inside a
-				// property value cuts that entry short.
+				// Parsing continues after the entry's closing brace; braces inside a quoted
+				// value, such as a Format "{0:N2}", are skipped.
 				str = str.Substring(ie+1);
 			}				
 
