@@ -27,6 +27,7 @@ namespace C1.Win.C1FlexGrid
 			}
 			_table.RowChanged += new DataRowChangeEventHandler(OnRowChanged);
 			_table.RowDeleted += new DataRowChangeEventHandler(OnRowDeleted);
+			_table.TableCleared += new DataTableClearEventHandler(OnTableCleared);
 		}
 
 		internal DataTable Table
@@ -45,6 +46,7 @@ namespace C1.Win.C1FlexGrid
 		{
 			_table.RowChanged -= new DataRowChangeEventHandler(OnRowChanged);
 			_table.RowDeleted -= new DataRowChangeEventHandler(OnRowDeleted);
+			_table.TableCleared -= new DataTableClearEventHandler(OnTableCleared);
 		}
 
 		#region Values
@@ -133,10 +135,17 @@ namespace C1.Win.C1FlexGrid
 
 		#region Table events
 
-		// a row added to the table (here or elsewhere) gets a grid row
+		// a row added to the table (here or elsewhere) gets a grid row; a rollback takes an
+		// added row out of the table or puts a deleted one back
 		void OnRowChanged(object sender, DataRowChangeEventArgs e)
 		{
-			if (e.Action != DataRowAction.Add)
+			bool rollback = e.Action == DataRowAction.Rollback;
+			if (rollback && e.Row.RowState == DataRowState.Detached)
+			{
+				Drop(e.Row);
+				return;
+			}
+			if (e.Action != DataRowAction.Add && !(rollback && !_list.Contains(e.Row)))
 			{
 				_grid.NotifyViews(GridChangedTypeEnum.RepaintGrid);
 				return;
@@ -164,8 +173,22 @@ namespace C1.Win.C1FlexGrid
 		// a row deleted from the table (here or elsewhere) loses its grid row
 		void OnRowDeleted(object sender, DataRowChangeEventArgs e)
 		{
-			int index = _list.IndexOf(e.Row);
-			if (_moving || index < 0)
+			if (!_moving)
+				Drop(e.Row);
+		}
+
+		// a cleared table leaves no data rows
+		void OnTableCleared(object sender, DataTableClearEventArgs e)
+		{
+			while (_list.Count > 0)
+				Drop((DataRow)_list[_list.Count - 1]);
+		}
+
+		// take a row that left the table out of the list and the grid
+		void Drop(DataRow dr)
+		{
+			int index = _list.IndexOf(dr);
+			if (index < 0)
 				return;
 			int row = GridIndex(index);
 			_list.RemoveAt(index);
