@@ -11,6 +11,11 @@ namespace C1.Win.C1FlexGrid {
 		Control _ctl;	// control drawing the marquee
 		static Brush _br = SystemBrushes.ControlText; // brush used to draw marquee
 
+		// the marquee draws on ctl
+		internal Marquee(Control ctl) {
+			_ctl = ctl;
+		}
+
 		// initialize
 		internal void Reset() {
 			// An empty rectangle erases the current marquee without drawing a new one.

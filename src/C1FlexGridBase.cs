@@ -1242,5 +1242,272 @@ namespace C1.Win.C1FlexGrid
 		}
 
 		#endregion
+
+		#region Mouse and keyboard
+
+		// width of the band at a header cell's right or bottom border that resizes it
+		const int ResizeEdge = 4;
+
+		// what the held mouse button is doing
+		enum MouseAction { None, Select, Resize, Drag, Header }
+
+		MouseAction _mouseAction;
+		RowColCollection _mouseColl;	// the rows or the columns resized, dragged or pressed
+		int _mouseIndex;				// the row or column in it
+		Point _mouseStart;				// where the button went down
+		Marquee _marquee;				// shows where a dragged row or column lands
+
+		/// <summary>
+		/// Gets the part of the grid at a point of the client area.
+		/// </summary>
+		public HitTestInfo HitTest(int x, int y)
+		{
+			int row = ItemAt(Rows, y), col = ItemAt(Cols, x);
+			HitTestTypeEnum type = HitTestTypeEnum.None;
+			if (row > -1 && col > -1)
+			{
+				if (row < Rows.Fixed && x >= BegDisplay(Cols, col) + Cols[col].SizeDisplay - ResizeEdge && Cols[col].AllowResizing)
+					type = HitTestTypeEnum.ColumnResize;
+				else if (col < Cols.Fixed && y >= BegDisplay(Rows, row) + Rows[row].SizeDisplay - ResizeEdge && Rows[row].AllowResizing)
+					type = HitTestTypeEnum.RowResize;
+				else if (GetNodeButtonRect(row, col, GetCellRectDisplay(row, col, false, false)).Contains(x, y))
+					type = HitTestTypeEnum.OutlineTree;	// the tree column may be a fixed one
+				else if (col < Cols.Fixed)
+					type = HitTestTypeEnum.RowHeader;
+				else if (row < Rows.Fixed)
+					type = HitTestTypeEnum.ColumnHeader;
+				else if (GetCheckRect(row, col).Contains(x, y))
+					type = HitTestTypeEnum.Checkbox;
+				else
+					type = HitTestTypeEnum.Cell;
+			}
+			return new HitTestInfo(x, y, row, col, type);
+		}
+
+		// the item at a position on the screen: fixed and frozen items stay put, the others scroll
+		int ItemAt(RowColCollection coll, int pos)
+		{
+			int scroll = coll == Rows ? _scrollPos.Y : _scrollPos.X;
+			return coll.GetItemAt(pos < FrozenExtent(coll) ? pos : pos - scroll);
+		}
+
+		// the start of an item on the screen
+		int BegDisplay(RowColCollection coll, int index)
+		{
+			int scroll = coll == Rows ? _scrollPos.Y : _scrollPos.X;
+			return coll[index].Beg + (index < coll.Fixed + coll.Frozen ? 0 : scroll);
+		}
+
+		/// <summary>
+		/// Selects a cell, toggles a check box or a node, or starts a resize, a drag or a header press.
+		/// </summary>
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			base.OnMouseDown(e);
+			if (e.Button != MouseButtons.Left)
+				return;
+			FinishEditing(false);
+			HitTestInfo hit = HitTest(e.X, e.Y);
+			bool rows = hit.Type == HitTestTypeEnum.RowResize || hit.Type == HitTestTypeEnum.RowHeader;
+			_mouseColl = rows ? (RowColCollection)Rows : Cols;
+			_mouseIndex = rows ? hit.Row : hit.Column;
+			_mouseStart = new Point(e.X, e.Y);
+			_mouseAction = MouseAction.None;
+			switch (hit.Type)
+			{
+				case HitTestTypeEnum.ColumnResize:
+				case HitTestTypeEnum.RowResize:
+					_mouseAction = MouseAction.Resize;
+					break;
+				case HitTestTypeEnum.ColumnHeader:
+				case HitTestTypeEnum.RowHeader:
+					_mouseAction = MouseAction.Header;
+					break;
+				case HitTestTypeEnum.OutlineTree:
+					Node nd = Rows[hit.Row].Node;
+					nd.Collapsed = !nd.Collapsed;
+					break;
+				case HitTestTypeEnum.Cell:
+				case HitTestTypeEnum.Checkbox:
+					// Shift extends the selection from the cursor
+					_mouseAction = MouseAction.Select;
+					SelectionHandler sel = _grid._sel;
+					if ((ModifierKeys & Keys.Shift) != 0)
+						sel.Select(sel._row, sel._col, hit.Row, hit.Column);
+					else
+						sel.Select(hit.Row, hit.Column, hit.Row, hit.Column);
+					Invalidate();
+					StartEditing(hit.Row, hit.Column, _mouseStart, false);
+					break;
+			}
+		}
+
+		/// <summary>
+		/// Extends the selection, resizes, or drags a row or column while the button is held.
+		/// </summary>
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			base.OnMouseMove(e);
+			int pos = _mouseColl == Rows ? e.Y : e.X;
+			switch (_mouseAction)
+			{
+				case MouseAction.Select:
+					HitTestInfo hit = HitTest(e.X, e.Y);
+					if (hit.Row >= Rows.Fixed && hit.Column >= Cols.Fixed)
+					{
+						SelectionHandler sel = _grid._sel;
+						sel.Select(sel._row, sel._col, hit.Row, hit.Column);
+						Invalidate();
+					}
+					break;
+				case MouseAction.Resize:
+					// the edge follows the mouse
+					_mouseColl[_mouseIndex].Size = Math.Max(0, pos - BegDisplay(_mouseColl, _mouseIndex));
+					break;
+				case MouseAction.Header:
+					// a press that moves becomes a drag, if the row or column may be dragged
+					int start = _mouseColl == Rows ? _mouseStart.Y : _mouseStart.X;
+					if (Math.Abs(pos - start) < SystemInformation.DragSize.Width)
+						break;
+					_mouseAction = MouseAction.None;
+					if (_mouseIndex < _mouseColl.Fixed || !_mouseColl[_mouseIndex].AllowDragging)
+						break;
+					_mouseAction = MouseAction.Drag;
+					if (_marquee == null)
+						_marquee = new Marquee(this);
+					goto case MouseAction.Drag;
+				case MouseAction.Drag:
+					// a bar at the edge where the row or column lands
+					int to = DropIndex(pos);
+					int edge = BegDisplay(_mouseColl, to) + (to > _mouseIndex ? _mouseColl[to].SizeDisplay : 0);
+					_marquee.Update(_mouseColl == Rows ? new Rectangle(0, edge - 1, ClientSize.Width, 3) :
+						new Rectangle(edge - 1, 0, 3, ClientSize.Height));
+					break;
+			}
+		}
+
+		/// <summary>
+		/// Drops a dragged row or column, or sorts by a column header pressed without dragging.
+		/// </summary>
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			MouseAction action = _mouseAction;
+			_mouseAction = MouseAction.None;
+			if (action == MouseAction.Drag)
+			{
+				_marquee.Reset();
+				int to = DropIndex(_mouseColl == Rows ? e.Y : e.X);
+				if (to != _mouseIndex)
+					_mouseColl.Move(_mouseIndex, to);
+			}
+			else if (action == MouseAction.Header && _mouseColl == Cols && Cols[_mouseIndex].AllowSorting)
+				SortRows(_mouseIndex);
+		}
+
+		// where a dragged row or column lands: in the place of the one under the mouse
+		int DropIndex(int pos)
+		{
+			int i = ItemAt(_mouseColl, pos);
+			if (i == -100)
+				i = _mouseColl.Count - 1;
+			return Math.Max(i, _mouseColl.Fixed);
+		}
+
+		// sort the scrollable rows by a column, ascending first, then the other way
+		void SortRows(int col)
+		{
+			Column c = Cols[col];
+			c.Sort = c.Sort == SortFlags.Ascending ? SortFlags.Descending : SortFlags.Ascending;
+			ArrayList list = new ArrayList();
+			for (int r = Rows.Fixed; r < Rows.Count; r++)
+				list.Add(Rows[r]);
+			list.Sort(new GridRowComparer(_grid, c.Sort, col, col));
+
+			// move each row to its place, so that a bound grid reorders its table too
+			for (int i = 0; i < list.Count; i++)
+			{
+				int r = ((Row)list[i]).Index;
+				if (r != Rows.Fixed + i)
+					Rows.Move(r, Rows.Fixed + i);
+			}
+		}
+
+		/// <summary>
+		/// Opens the editor on the cell double-clicked (a check box toggles).
+		/// </summary>
+		protected override void OnDoubleClick(EventArgs e)
+		{
+			base.OnDoubleClick(e);
+			HitTestInfo hit = HitTest(_mouseStart.X, _mouseStart.Y);
+			if (hit.Type == HitTestTypeEnum.Cell || hit.Type == HitTestTypeEnum.Checkbox)
+				StartEditing(hit.Row, hit.Column, _mouseStart, true);
+		}
+
+		/// <summary>
+		/// Takes the arrow keys and Tab for moving the cursor.
+		/// </summary>
+		protected override bool IsInputKey(Keys keyData)
+		{
+			switch (keyData & ~Keys.Shift)
+			{
+				case Keys.Up:
+				case Keys.Down:
+				case Keys.Left:
+				case Keys.Right:
+				case Keys.Tab:
+					return true;
+			}
+			return base.IsInputKey(keyData);
+		}
+
+		/// <summary>
+		/// Moves the cursor with the arrow keys and Tab (Shift extends, or goes back with Tab); F2 edits.
+		/// </summary>
+		protected override void OnKeyDown(KeyEventArgs e)
+		{
+			base.OnKeyDown(e);
+			if (e.Handled)
+				return;
+			switch (e.KeyCode)
+			{
+				case Keys.Up:
+					MoveSelection(MoveCursorEnum.CellUp, e.Shift);
+					break;
+				case Keys.Down:
+					MoveSelection(MoveCursorEnum.CellDown, e.Shift);
+					break;
+				case Keys.Left:
+					MoveSelection(MoveCursorEnum.CellLeft, e.Shift);
+					break;
+				case Keys.Right:
+					MoveSelection(MoveCursorEnum.CellRight, e.Shift);
+					break;
+				case Keys.Tab:
+					MoveSelection(e.Shift ? MoveCursorEnum.CellPrev : MoveCursorEnum.CellNext, false);
+					break;
+				case Keys.F2:
+					CellRange sel = SelHandler.GetRange();
+					StartEditing(sel.r1, sel.c1, '\0', true);
+					break;
+				default:
+					return;
+			}
+			e.Handled = true;
+		}
+
+		/// <summary>
+		/// Opens the editor on the cursor cell with the character typed.
+		/// </summary>
+		protected override void OnKeyPress(KeyPressEventArgs e)
+		{
+			base.OnKeyPress(e);
+			if (e.Handled || char.IsControl(e.KeyChar))
+				return;
+			CellRange sel = SelHandler.GetRange();
+			e.Handled = StartEditing(sel.r1, sel.c1, e.KeyChar, false);
+		}
+
+		#endregion
 	}
 }
