@@ -550,8 +550,8 @@ namespace C1.Win.C1FlexGrid {
                     // get dest.Position (after target node)
                     int dest = TargetNode._row.SafeIndex + 1;
 
-                    // don't drop this node on it's children
-                    if (dest >= srcrows.X && dest <= srcrows.Y)
+                    // don't drop this node on it's children (the target row is dest - 1)
+                    if (dest > srcrows.X && dest <= srcrows.Y + 1)
                         return false;
 
                     // get new levels for the moved rows
