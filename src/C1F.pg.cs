@@ -353,14 +353,8 @@ namespace C1.Win.C1FlexGrid {
 				row = rg.Y > -1 ? rg.Y + 1 : row + 1;
 			}
 
-			// add the new row
-			Row r = g._rows.InsertInternal(row, false, true);
-
-			// create Node object and return it
-			Node nd = r.Node;
-			// Level is assigned after insertion; the setter marks the collection dirty and
-			// repaints.
-			nd.Level = level;
+			// add the new node row at its level
+			Node nd = g._rows.InsertNode(row, level);
 			nd.Data = Data;
 			if (Img != null)
 				nd.Image = Img;

@@ -1005,10 +1005,14 @@ namespace C1.Win.C1FlexGrid
 		public Node InsertNode(int index, int level)
 		{
 			Row row = InsertInternal(index, false, true);
-			// The level must be set before Node is read, because reading Node builds the node from
-			// the row's current state.
-			row._nodeLevel = (short)level;	// set level before creating node
-			return row.Node;
+			// The Level setter marks the rows dirty, so their node level range is recomputed.
+			Node node = row.Node;
+			node.Level = level;
+			// InsertInternal hid the row by the data row rule; a node is hidden only under a
+			// collapsed or hidden parent node.
+			Node parent = node.GetNode(NodeTypeEnum.Parent);
+			row.Visible = parent == null || (!parent.Collapsed && parent.Row.Visible);
+			return node;
 		}
 		internal Row InsertInternal(int index, bool useDataSource, bool isNode)
 		{
