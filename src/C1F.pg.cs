@@ -358,14 +358,8 @@ namespace C1.Win.C1FlexGrid {
 				row = rg.Y > -1 ? rg.Y + 1 : row + 1;
 			}
 
-			// add the new row
-			Row r = g._rows.InsertInternal(row, false, true);
-
-			// create Node object and return it
-			Node nd = r.Node;
-			// Level is assigned after insertion; the setter marks the collection dirty and
-			// repaints.
-			nd.Level = level;
+			// add the new node row at its level
+			Node nd = g._rows.InsertNode(row, level);
 			nd.Data = Data;
 			if (Img != null)
 				nd.Image = Img;
@@ -555,8 +549,8 @@ namespace C1.Win.C1FlexGrid {
                     // get dest.Position (after target node)
                     int dest = TargetNode._row.SafeIndex + 1;
 
-                    // don't drop this node on it's children
-                    if (dest >= srcrows.X && dest <= srcrows.Y)
+                    // don't drop this node on it's children (the target row is dest - 1)
+                    if (dest > srcrows.X && dest <= srcrows.Y + 1)
                         return false;
 
                     // get new levels for the moved rows
