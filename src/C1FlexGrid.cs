@@ -74,6 +74,10 @@ namespace C1.Win.C1FlexGrid
             // default: nothing interesting (just one cell)
             CellRange rg = new CellRange(_grid, row, col);
 
+            // nothing merges while merging is off
+            if (_allowMerging == AllowMergingEnum.None)
+                return rg;
+
             // restricted merging without view depth?
             if (!MergeCol(col) && !MergeRow(row))
                 return rg;
