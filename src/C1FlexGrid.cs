@@ -255,7 +255,7 @@ namespace C1.Win.C1FlexGrid
             else
             {
                 // anchor must not be empty, and right cell must be empty
-                int max = (col < cols.Fixed - 1) ? cols.Fixed - 1 : cols.Count - 1;
+                int max = (col < cols.Fixed) ? cols.Fixed - 1 : cols.Count - 1;
                 if (max <= col) return range;
 
                 object v = GetData(row, col + 1);

@@ -122,11 +122,17 @@ namespace C1FlexGrid.Tests
 				Assert.Equal("3,1-3,2", Range(g, 3, 2));
 				Assert.Equal("4,1-4,1", Range(g, 4, 1));
 
+				// a fixed cell does not spill into the scrollable cells
+				g.SetData(5, 0, text);
+				Assert.Equal("5,0-5,0", Range(g, 5, 0));
+
 				// Nodes: node rows spill as far as the empty cells go, other rows do not
 				g.AllowMerging = AllowMergingEnum.Nodes;
 				g.Rows[2].IsNode = true;
 				Assert.Equal("2,1-2,4", Range(g, 2, 2));
 				Assert.Equal("2,5-2,9", Range(g, 2, 5));
+				Assert.Equal("1,1-1,1", Range(g, 1, 1));
+				g.Rows[1].AllowMerging = true;
 				Assert.Equal("1,1-1,1", Range(g, 1, 1));
 			}
 		}
