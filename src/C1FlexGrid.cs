@@ -74,8 +74,8 @@ namespace C1.Win.C1FlexGrid
             // default: nothing interesting (just one cell)
             CellRange rg = new CellRange(_grid, row, col);
 
-            // nothing merges while merging is off
-            if (_allowMerging == AllowMergingEnum.None)
+            // a cell that takes no part in merging (merging off, a plain row in Nodes mode) stands alone
+            if (!MergeCell(row, col))
                 return rg;
 
             // restricted merging without view depth?
