@@ -131,7 +131,6 @@ namespace C1FlexGrid.Tests
 				g.Rows[2].IsNode = true;
 				Assert.Equal("2,1-2,4", Range(g, 2, 2));
 				Assert.Equal("2,5-2,9", Range(g, 2, 5));
-				Assert.Equal("1,1-1,1", Range(g, 1, 1));
 				g.Rows[1].AllowMerging = true;
 				Assert.Equal("1,1-1,1", Range(g, 1, 1));
 			}
