@@ -74,6 +74,10 @@ namespace C1.Win.C1FlexGrid
             // default: nothing interesting (just one cell)
             CellRange rg = new CellRange(_grid, row, col);
 
+            // a cell that takes no part in merging (merging off, a plain row in Nodes mode) stands alone
+            if (!MergeCell(row, col))
+                return rg;
+
             // restricted merging without view depth?
             if (!MergeCol(col) && !MergeRow(row))
                 return rg;
@@ -251,7 +255,7 @@ namespace C1.Win.C1FlexGrid
             else
             {
                 // anchor must not be empty, and right cell must be empty
-                int max = (col < cols.Fixed - 1) ? cols.Fixed - 1 : cols.Count - 1;
+                int max = (col < cols.Fixed) ? cols.Fixed - 1 : cols.Count - 1;
                 if (max <= col) return range;
 
                 object v = GetData(row, col + 1);
