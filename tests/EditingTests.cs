@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.Reflection;
 using System.Windows.Forms;
 using C1.Win.C1FlexGrid;
 using Xunit;
@@ -10,14 +9,6 @@ namespace C1FlexGrid.Tests
 {
 	public class EditingTests
 	{
-		// a key pressed in the editor
-		static void Press(Control ed, Keys key)
-		{
-			typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(ed, new object[] { new KeyEventArgs(key) });
-			Application.DoEvents();
-		}
-
 		// the editor's place (a single-line text box keeps its font's height under Mono)
 		static void At(Rectangle rc, Control ed)
 		{
@@ -37,13 +28,13 @@ namespace C1FlexGrid.Tests
 				TextBox tb = Assert.IsType<TextBox>(g.Editor);
 				Assert.Equal("x", tb.Text);
 				At(g.GetCellRectEditor(2, 2), tb);
-				Press(tb, Keys.Enter);
+				GridForm.Key(tb, Keys.Enter);
 				Assert.Null(g.Editor);
 				Assert.Equal("x", g.GetData(2, 2));
 				Assert.True(g.StartEditing(2, 2, '\0', true));
 				Assert.Equal("x", g.Editor.Text);
 				g.Editor.Text = "y";
-				Press(g.Editor, Keys.Escape);
+				GridForm.Key(g.Editor, Keys.Escape);
 				Assert.Null(g.Editor);
 				Assert.Equal("x", g.GetData(2, 2));
 			}
@@ -124,7 +115,7 @@ namespace C1FlexGrid.Tests
 				Assert.Equal(54, rc.Height);
 				At(rc, g.Editor);
 				g.Editor.Text = "z";
-				Press(g.Editor, Keys.Enter);
+				GridForm.Key(g.Editor, Keys.Enter);
 				for (int r = 3; r <= 5; r++)
 					Assert.Equal("z", g.GetData(r, 2));
 			}

@@ -44,6 +44,21 @@ namespace C1FlexGrid.Tests
 			Application.DoEvents();
 		}
 
+		// a key pressed in a control (the grid or its editor)
+		public static void Key(Control c, Keys key)
+		{
+			typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic)
+				.Invoke(c, new object[] { new KeyEventArgs(key) });
+			Application.DoEvents();
+		}
+
+		// the selection as "row,col row,col" (cursor, far end)
+		public static string Sel(C1.Win.C1FlexGrid.C1FlexGrid g)
+		{
+			CellRange rg = g.SelHandler.GetRange();
+			return rg.r1 + "," + rg.c1 + " " + rg.r2 + "," + rg.c2;
+		}
+
 		public void Dispose()
 		{
 			Form.Dispose();

@@ -59,22 +59,9 @@ namespace C1FlexGrid.Tests
 			state[(int)Keys.ShiftKey] = (byte)(down ? 0x80 : 0);
 		}
 
-		// a key pressed in a control (the grid or its editor)
-		static void Key(Control c, Keys key)
-		{
-			typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new object[] { new KeyEventArgs(key) });
-			Application.DoEvents();
-		}
-
 		static bool IsInputKey(Control c, Keys key)
 		{
 			return (bool)typeof(Control).GetMethod("IsInputKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new object[] { key });
-		}
-
-		static string Sel(C1.Win.C1FlexGrid.C1FlexGrid g)
-		{
-			CellRange rg = g.SelHandler.GetRange();
-			return rg.r1 + "," + rg.c1 + "," + rg.r2 + "," + rg.c2;
 		}
 
 		[Fact]
@@ -123,13 +110,13 @@ namespace C1FlexGrid.Tests
 			{
 				C1.Win.C1FlexGrid.C1FlexGrid g = f.Grid;
 				Click(f, Mid(f, 2, 2));
-				Assert.Equal("2,2,2,2", Sel(g));
+				Assert.Equal("2,2 2,2", GridForm.Sel(g));
 				Shift(true);
 				Click(f, Mid(f, 4, 3));
 				Shift(false);
-				Assert.Equal("2,2,4,3", Sel(g));
+				Assert.Equal("2,2 4,3", GridForm.Sel(g));
 				Drag(f, Mid(f, 1, 1), Mid(f, 3, 2));
-				Assert.Equal("1,1,3,2", Sel(g));
+				Assert.Equal("1,1 3,2", GridForm.Sel(g));
 			}
 		}
 
@@ -147,22 +134,22 @@ namespace C1FlexGrid.Tests
 				g.SetData(1, 2, "x");
 				g.SetData(1, 3, "x");
 				g.Select(1, 1);
-				Key(g, Keys.Right);
-				Key(g, Keys.Right);
-				Assert.Equal("1,4,1,4", Sel(g));
-				Key(g, Keys.Down);
-				Key(g, Keys.Left);
-				Key(g, Keys.Up);
-				Assert.Equal("1,3,1,3", Sel(g));
-				Key(g, Keys.Down | Keys.Shift);
-				Assert.Equal("1,3,2,3", Sel(g));
+				GridForm.Key(g, Keys.Right);
+				GridForm.Key(g, Keys.Right);
+				Assert.Equal("1,4 1,4", GridForm.Sel(g));
+				GridForm.Key(g, Keys.Down);
+				GridForm.Key(g, Keys.Left);
+				GridForm.Key(g, Keys.Up);
+				Assert.Equal("1,3 1,3", GridForm.Sel(g));
+				GridForm.Key(g, Keys.Down | Keys.Shift);
+				Assert.Equal("1,3 2,3", GridForm.Sel(g));
 
 				// Tab wraps to the next row, Shift+Tab back
 				g.Select(1, 9);
-				Key(g, Keys.Tab);
-				Assert.Equal("2,1,2,1", Sel(g));
-				Key(g, Keys.Tab | Keys.Shift);
-				Assert.Equal("1,9,1,9", Sel(g));
+				GridForm.Key(g, Keys.Tab);
+				Assert.Equal("2,1 2,1", GridForm.Sel(g));
+				GridForm.Key(g, Keys.Tab | Keys.Shift);
+				Assert.Equal("1,9 1,9", GridForm.Sel(g));
 			}
 		}
 
@@ -180,22 +167,22 @@ namespace C1FlexGrid.Tests
 				g.Select(1, 2);
 				f.Call("OnKeyPress", new KeyPressEventArgs('z'));
 				Assert.Equal("z", g.Editor.Text);
-				Key(g.Editor, Keys.Enter);
+				GridForm.Key(g.Editor, Keys.Enter);
 				Assert.Null(g.Editor);
 				Assert.Equal("z", g.GetData(1, 1));
 				Assert.Equal("z", g.GetData(1, 2));
 
 				g.SetData(2, 1, "hello");
 				g.Select(2, 1);
-				Key(g, Keys.F2);
+				GridForm.Key(g, Keys.F2);
 				Assert.Equal("hello", g.Editor.Text);
-				Key(g.Editor, Keys.Escape);
+				GridForm.Key(g.Editor, Keys.Escape);
 				g.SetData(3, 1, "abc");
 				Click(f, Mid(f, 3, 1));
 				Assert.Null(g.Editor);
 				f.Call("OnDoubleClick", EventArgs.Empty);
 				Assert.Equal("abc", g.Editor.Text);
-				Key(g.Editor, Keys.Escape);
+				GridForm.Key(g.Editor, Keys.Escape);
 
 				g.Cols[4].DataType = typeof(bool);
 				Point cb = Mid(g.GetCheckRect(2, 4));

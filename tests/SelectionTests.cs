@@ -6,13 +6,6 @@ namespace C1FlexGrid.Tests
 {
 	public class SelectionTests
 	{
-		// the selection as "row,col row,col" (cursor, far end)
-		static string Sel(C1.Win.C1FlexGrid.C1FlexGrid g)
-		{
-			CellRange rg = g.SelHandler.GetRange();
-			return rg.r1 + "," + rg.c1 + " " + rg.r2 + "," + rg.c2;
-		}
-
 		// selection: Select makes the cell the cursor and scrolls it into view
 		[Fact]
 		public void SelectScrollsIntoView()
@@ -21,7 +14,7 @@ namespace C1FlexGrid.Tests
 			{
 				C1.Win.C1FlexGrid.C1FlexGrid g = f.Grid;
 				g.Select(40, 9);
-				Assert.Equal("40,9 40,9", Sel(g));
+				Assert.Equal("40,9 40,9", GridForm.Sel(g));
 				Assert.True(g.TopRow <= 40 && 40 <= g.BottomRow);
 				Assert.True(g.LeftCol <= 9 && 9 <= g.RightCol);
 				g.Select(1, 1);
@@ -41,24 +34,24 @@ namespace C1FlexGrid.Tests
 				g.Select(1, 1);
 				g.MoveSelection(MoveCursorEnum.CellUp, false);
 				g.MoveSelection(MoveCursorEnum.CellLeft, false);
-				Assert.Equal("1,1 1,1", Sel(g));
+				Assert.Equal("1,1 1,1", GridForm.Sel(g));
 				g.Rows[3].Visible = false;
 				g.Cols[3].Visible = false;
 				g.Select(2, 2);
 				g.MoveSelection(MoveCursorEnum.CellDown, false);
 				g.MoveSelection(MoveCursorEnum.CellRight, false);
-				Assert.Equal("4,4 4,4", Sel(g));
+				Assert.Equal("4,4 4,4", GridForm.Sel(g));
 				g.Select(2, 9);
 				g.MoveSelection(MoveCursorEnum.CellNext, false);
-				Assert.Equal("4,1 4,1", Sel(g));
+				Assert.Equal("4,1 4,1", GridForm.Sel(g));
 				g.MoveSelection(MoveCursorEnum.CellPrev, false);
-				Assert.Equal("2,9 2,9", Sel(g));
+				Assert.Equal("2,9 2,9", GridForm.Sel(g));
 				g.Select(5, 5);
 				g.MoveSelection(MoveCursorEnum.CellDown, true);
 				g.MoveSelection(MoveCursorEnum.CellRight, true);
-				Assert.Equal("5,5 6,6", Sel(g));
+				Assert.Equal("5,5 6,6", GridForm.Sel(g));
 				g.MoveSelection(MoveCursorEnum.CellUp, false);
-				Assert.Equal("4,5 4,5", Sel(g));
+				Assert.Equal("4,5 4,5", GridForm.Sel(g));
 			}
 		}
 
@@ -75,12 +68,12 @@ namespace C1FlexGrid.Tests
 					g.SetData(r, 2, "m");
 				g.Select(2, 2);
 				g.MoveSelection(MoveCursorEnum.CellDown, false);
-				Assert.Equal("3,2 3,2", Sel(g));
+				Assert.Equal("3,2 3,2", GridForm.Sel(g));
 				g.MoveSelection(MoveCursorEnum.CellDown, false);
-				Assert.Equal("6,2 6,2", Sel(g));
+				Assert.Equal("6,2 6,2", GridForm.Sel(g));
 				g.MoveSelection(MoveCursorEnum.CellUp, false);
 				g.MoveSelection(MoveCursorEnum.CellUp, false);
-				Assert.Equal("2,2 2,2", Sel(g));
+				Assert.Equal("2,2 2,2", GridForm.Sel(g));
 			}
 		}
 	}
