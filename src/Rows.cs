@@ -1396,7 +1396,7 @@ namespace C1.Win.C1FlexGrid
 			for (int i = 0; i < count; i++)
 				_items.Insert(index, new Column(this, this.Count));
 			this.SetDirty();
-			this.NotifyViews(GridChangedTypeEnum.ColAdded, index, -1);
+			this.NotifyViews(GridChangedTypeEnum.ColAdded, -1, index);
 		}
 
 		/// <summary>
@@ -1420,7 +1420,7 @@ namespace C1.Win.C1FlexGrid
 			for (int i = 0; i < count; i++)
 				RemoveAt(index);
 			this.SetDirty();
-			this.NotifyViews(GridChangedTypeEnum.ColRemoved, index, -1);
+			this.NotifyViews(GridChangedTypeEnum.ColRemoved, -1, index);
 		}
 		#endregion
 

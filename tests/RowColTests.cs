@@ -47,12 +47,21 @@ namespace C1FlexGrid.Tests
 				}
 				else
 				{
+					// column range events name the column in c1, as Insert and Remove do
+					string seen = "";
+					g.GridChanged += delegate(object sender, GridChangedEventArgs e)
+					{
+						if (e.GridChangedType == GridChangedTypeEnum.ColAdded || e.GridChangedType == GridChangedTypeEnum.ColRemoved)
+							seen = e.r1 + "," + e.c1;
+					};
 					g.Cols.Count = 6;
 					g.Cols.Add();
 					g.Cols.Insert(2);
 					g.Cols.InsertRange(1, 2);
+					Assert.Equal("-1,1", seen);
 					Assert.Equal("..a.bcde.", Line(g, false, 1));
 					g.Cols.RemoveRange(1, 2);
+					Assert.Equal("-1,1", seen);
 					g.Cols.Remove(2);
 					g.Cols.Move(1, 4);
 					Assert.Equal("bcdae.", Line(g, false, 1));
