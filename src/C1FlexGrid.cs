@@ -322,9 +322,10 @@ namespace C1.Win.C1FlexGrid
             {
                 case AllowMergingEnum.Spill:
                 case AllowMergingEnum.Nodes:
-                    // In spill modes only the anchor cell gets the value. Without this, the value
-                    // would be copied into the empty cells the text spills into.
-                    rg.c2 = rg.c1;
+                    // In spill modes only the given cell gets the value. Without this, the value
+                    // would be copied into the other cells of the spill range.
+                    Invalidate(rg); // the spill may shrink: repaint all it covers now
+                    rg = new CellRange(_grid, row, col);
                     break;
             }
             // In equal-value merging the value is written to every cell of the range, so the cells
@@ -363,11 +364,11 @@ namespace C1.Win.C1FlexGrid
             {
                 case AllowMergingEnum.Spill:
                 case AllowMergingEnum.Nodes:
-                    rg.c2 = rg.c1;
+                    rg = new CellRange(_grid, row, col);
                     break;
             }
-            // The check state is set on every cell of the range so the joined cells show the same
-            // state.
+            // In equal-value merging the check state is set on every cell of the range, so the
+            // joined cells show the same state; in spill modes only the given cell gets it.
             for (row = rg.r1; row <= rg.r2; row++)
             {
                 for (col = rg.c1; col <= rg.c2; col++)

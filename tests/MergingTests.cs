@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Windows.Forms;
 using C1.Win.C1FlexGrid;
 using Xunit;
 
@@ -136,7 +137,7 @@ namespace C1FlexGrid.Tests
 			}
 		}
 
-		// job: SetData and SetCellCheck on a merged cell fill the whole range (only the anchor when spilling)
+		// job: SetData and SetCellCheck on a merged cell fill the whole range (only the given cell when spilling)
 		[Fact]
 		public void SetDataAndSetCellCheckFillTheMergedRange()
 		{
@@ -174,6 +175,36 @@ namespace C1FlexGrid.Tests
 				g.SetData(8, 3, "x");
 				Assert.Equal("x", g.GetData(8, 3));
 				Assert.Null(g.GetData(8, 4));
+
+				// a value on a cell the spill covers goes to that cell, not the anchor
+				string text = "a rather long piece of text";
+				g.Cols[5].Width = g.Cols[6].Width = 40;
+				g.SetData(9, 5, text);
+				Assert.Equal("9,5-9,7", Range(g, 9, 6));
+				// the cells the spill covered are repainted as it shrinks
+				Application.DoEvents();
+				Rectangle painted = Rectangle.Empty;
+				g.Paint += delegate(object sender, PaintEventArgs e) { painted = Rectangle.Union(painted, e.ClipRectangle); };
+				g.SetData(9, 6, "mid");
+				Application.DoEvents();
+				Assert.True(painted.Contains(g.Cols[7].Left + 2, g.Rows[9].Top + 2));
+				Assert.Equal(text, g.GetData(9, 5));
+				Assert.Equal("mid", g.GetData(9, 6));
+
+				// Nodes: a total and a check in a node row leave the node's label alone
+				g.AllowMerging = AllowMergingEnum.Nodes;
+				g.Tree.Column = 5;
+				Node nd = g.Rows.InsertNode(10, 0);
+				nd.Data = "Group";
+				g.SetData(10, 8, 250);
+				g.SetCellCheck(10, 6, CheckEnum.Checked);
+				Assert.Equal("Group", g.GetData(10, 5));
+				Assert.Equal(250, g.GetData(10, 8));
+				Assert.Equal("10,5-10,7", Range(g, 10, 5));
+				g.GetDataDisplay(10, 6, out img, out chk);
+				Assert.Equal(CheckEnum.Checked, chk);
+				g.GetDataDisplay(10, 5, out img, out chk);
+				Assert.Equal(CheckEnum.None, chk);
 			}
 		}
 
