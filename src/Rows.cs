@@ -108,7 +108,7 @@ namespace C1.Win.C1FlexGrid
 			get
 			{
 				GridModel grid = _coll._grid;
-				if (grid != null && grid._rows._fixed > 0)
+				if (grid != null && grid._cols._fixed > 0)
 					return grid.GetDataDisplay(SafeIndex, 0);
 				else
 					return "";
@@ -116,7 +116,7 @@ namespace C1.Win.C1FlexGrid
 			set
 			{
 				GridModel grid = _coll._grid;
-				if (grid != null && grid._rows._fixed > 0)
+				if (grid != null && grid._cols._fixed > 0)
 					grid.SetData(SafeIndex, 0, value, false);
 			}
 		}

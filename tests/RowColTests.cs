@@ -171,6 +171,12 @@ namespace C1FlexGrid.Tests
 				Assert.Null(g.Cols[4].Format);
 				g.Rows.Fixed = 0;
 				Assert.Equal("", g.Cols[2].Caption);
+				// a row's caption lives in the fixed column, with or without fixed rows
+				Assert.Equal("r3", g.Rows[3].Caption);
+				g.Rows.Fixed = 1;
+				g.Cols.Fixed = 0;
+				g.Rows[3].Caption = "x";
+				Assert.Equal("r3", g.GetData(3, 0));
 			}
 		}
 	}
