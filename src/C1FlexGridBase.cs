@@ -113,8 +113,7 @@ namespace C1.Win.C1FlexGrid
 				cols.MinSize = value.MinSize;
 				cols.MaxSize = value.MaxSize;
 				cols.DefaultSize = value.DefaultSize;
-				// the column definitions are parsed on the grid's own columns: a column of a
-				// collection with no grid has no index
+				// the column definitions are parsed on the grid's own columns
 				cols.ParseString(value._colDef);
 			}
 		}

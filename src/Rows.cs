@@ -279,7 +279,7 @@ namespace C1.Win.C1FlexGrid
 			get 
 			{ 
 				GridModel grid = _coll._grid;
-				if (grid.IsDataBound())
+				if (grid != null && grid.IsDataBound())
 					return grid._dataSource.ColumnIndex(_name);
 				else
 				{
@@ -330,9 +330,8 @@ namespace C1.Win.C1FlexGrid
 		[Browsable(false)]
 		public override int Index
 		{
-			// Column indexes are looked up in the grid's own list, so this needs a grid; a column
-			// from a collection with no grid cannot resolve one.
-			get { return _coll._grid._cols._items.IndexOf(this); }
+			// Column indexes are looked up in the column's own collection, with or without a grid.
+			get { return _coll._items.IndexOf(this); }
 		}
 
 		/// <summary>
@@ -384,7 +383,7 @@ namespace C1.Win.C1FlexGrid
 			base.Clear (clear);
 
 			// clear whole column content
-			if ((clear & ClearFlags.Content) != 0)
+			if ((clear & ClearFlags.Content) != 0 && _coll._grid != null)
 			{
 				GridModel grid = _coll._grid;
 				int c = Index;

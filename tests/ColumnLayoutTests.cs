@@ -42,7 +42,13 @@ namespace C1FlexGrid.Tests
 				cols[4].Visible = false;
 				cols[5].DataType = typeof(System.Drawing.Image);
 
-				b.Grid.Cols = Designed(a.Grid);
+				// a column of the designer's collection, which has no grid, finds itself in it
+				ColumnCollection designed = Designed(a.Grid);
+				Assert.Equal(2, designed[2].SafeIndex);
+				Assert.Equal(1, designed[2].DataIndex);
+				designed[2].Selected = true;
+				designed[2].Clear(ClearFlags.All);
+				b.Grid.Cols = designed;
 
 				ColumnCollection got = b.Grid.Cols;
 				Assert.Equal(new int[] { 6, 1, 1, 10, 300, 60 },
