@@ -286,11 +286,12 @@ namespace C1.Win.C1FlexGrid {
 
             GridModel g     = _row._coll._grid;
 			Point     range = GetRowSpan();
-            // The range starts at the node's own row; with no descendants it covers that single
-            // row, across all columns.
-            range.X         = _row.SafeIndex;
-            if (range.Y < 0)
-                range.Y = range.X;
+            // The range covers the node's own row and its descendants, below it with subtotals
+            // above the data and above it otherwise, across all columns.
+            if (range.X < 0 || range.X > _row.SafeIndex)
+                range.X = _row.SafeIndex;
+            if (range.Y < _row.SafeIndex)
+                range.Y = _row.SafeIndex;
 
             CellRange rg = new CellRange(g, range.X, 0, range.Y, g._cols.Count - 1);
 			return rg;
@@ -385,10 +386,13 @@ namespace C1.Win.C1FlexGrid {
 		/// <summary>Deletes the node and all its children.</summary>
 		public void RemoveNode()
 		{
+			// the node's row and its descendants, which follow it with subtotals above the data
+			// and precede it below
 			Point r = GetRowSpan();
-			r.X = _row.SafeIndex;
-			if (r.Y < 0)
-				r.Y = r.X;
+			if (r.X < 0 || r.X > _row.SafeIndex)
+				r.X = _row.SafeIndex;
+			if (r.Y < _row.SafeIndex)
+				r.Y = _row.SafeIndex;
 
 			GridModel g = _row._coll._grid;
 			bool redraw = g.Redraw;

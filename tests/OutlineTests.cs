@@ -100,6 +100,13 @@ namespace C1FlexGrid.Tests
 				Assert.False(x.Visible);
 				c.Expanded = true;
 				Assert.True(x.Visible);
+
+				// GetCellRange and RemoveNode take the node with its descendants, on either side
+				CellRange rg = c.GetCellRange();
+				Assert.Equal(above ? "2-3" : "1-2", rg.r1 + "-" + rg.r2);
+				c.RemoveNode();
+				Assert.Equal(3, g.Rows.Count);
+				Assert.Equal(above ? 1 : 2, p.Row.Index);
 			}
 		}
 
