@@ -1221,6 +1221,7 @@ namespace C1.Win.C1FlexGrid
 			// non-node rows get -1 and the third gets 0. Node rows do not advance the counter, so
 			// data rows keep consecutive data indexes around group headers.
 			int dataIndex = - _fixed;
+			_lastVisible = -1;
 			foreach (Row r in _items)
 			{
 				r._index = i++;
@@ -1228,6 +1229,8 @@ namespace C1.Win.C1FlexGrid
 				// Unlike the base Update, hidden rows are not skipped here; every row advances the
 				// offset by its display size.
 				offset += r.SizeDisplay;
+				if ((r._flags & RowColFlags.Hidden) == 0)
+					_lastVisible = r._index;
 
 				// keep track of node levels
 				if ((r._flags & RowColFlags.IsNode) != 0)
