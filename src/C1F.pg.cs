@@ -1068,7 +1068,7 @@ namespace C1.Win.C1FlexGrid {
 				} else if (value == typeof(DateTime)) {
 					TextAlign = TextAlignEnum.LeftCenter;
 					Format = "d";
-				} else if (value != null && value.IsAssignableFrom(typeof(int))) {
+				} else if (value != null && (value.IsAssignableFrom(typeof(int)) || (value.IsPrimitive && value != typeof(char)) || value == typeof(decimal))) {
 					TextAlign = TextAlignEnum.RightCenter;
 				}
 
