@@ -70,10 +70,11 @@ namespace C1.Win.C1FlexGrid
 
 		#region Insert, remove, move
 
-		// insert a new table row at data row index
-		internal void InsertAt(int index)
+		// insert a new table row at data row index; returns the grid row that shows it
+		internal int InsertAt(int index)
 		{
 			_table.Rows.InsertAt(_table.NewRow(), TableIndex(index));
+			return GridIndex(index);
 		}
 
 		// remove table row index

@@ -1009,13 +1009,15 @@ namespace C1.Win.C1FlexGrid
 		}
 		internal Row InsertInternal(int index, bool useDataSource, bool isNode)
 		{
-			// When bound, the new item is created through the data source; the row at index is
-			// expected to appear in the collection as a result of that insert.
+			// When bound, the new item is created through the data source; its row appears in the
+			// collection as a result of that insert, at the first data row from index on.
 			if (useDataSource && _grid.IsDataBound())
 			{
-				// insert row in data source
-				_grid._dataSource.InsertAt(index - _fixed);
-				return this[index];
+				// insert row in data source, before the data rows from index on (nodes hold no data)
+				int data = index - _fixed;
+				for (int i = _fixed; i < index; i++)
+					if (this[i].IsNode) data--;
+				return this[_grid._dataSource.InsertAt(data)];
 			}
 			else
 			{

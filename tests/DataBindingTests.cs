@@ -150,6 +150,11 @@ namespace C1FlexGrid.Tests
 				Assert.Equal(1, g.Rows[3].DataIndex);
 				Assert.Equal("b", g.GetData(3, 1));
 				Assert.Equal("abc", Names(t));
+				// a row inserted below the node goes in the table before the data row at that index
+				Row r = g.Rows.Insert(4);
+				Assert.Same(r, g.Rows[4]);
+				Assert.Equal(DBNull.Value, t.Rows[2]["Name"]);
+				Assert.Equal("c", g.GetData(5, 1));
 			}
 		}
 
