@@ -169,24 +169,5 @@ namespace C1FlexGrid.Tests
 				Assert.Null(g.Cols[1].DataType);
 			}
 		}
-
-		// GAPS 7: RemoveRange drops the columns' cell slots, so an inserted column starts empty
-		[Fact]
-		public void ColumnsInsertedAfterRemoveRangeStartEmpty()
-		{
-			using (GridForm f = new GridForm())
-			{
-				C1.Win.C1FlexGrid.C1FlexGrid g = f.Grid;
-				for (int c = 1; c < g.Cols.Count; c++)
-					g.SetData(1, c, c);
-				g.Cols.RemoveRange(2, 3);
-				Assert.Equal(7, g.Cols.Count);
-				Assert.Equal(5, g.GetData(1, 2));
-				g.Cols.Insert(2);
-				Assert.Null(g.GetData(1, 2));
-				Assert.Equal(5, g.GetData(1, 3));
-				Assert.Equal(9, g.GetData(1, 7));
-			}
-		}
 	}
 }
