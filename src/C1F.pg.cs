@@ -52,7 +52,7 @@ namespace C1.Win.C1FlexGrid {
 	}
 
 	/// <summary>Represents information about the grid after calling the 
-    /// <see cref="FlexGridBase.HitTest"/> method.</summary>
+    /// <see cref="C1FlexGridBase.HitTest"/> method.</summary>
 	/// <remarks>
 	/// <para>Exposes the following read-only properties:</para>
 	/// <list type="table">
@@ -97,7 +97,7 @@ namespace C1.Win.C1FlexGrid {
 		public readonly HitTestTypeEnum Type;
 	}
 
-	/// <summary>Represents a node in a tree created by the <see cref="FlexGridBase.Tree"/> property.</summary>
+	/// <summary>Represents a node in a tree created by the <see cref="C1FlexGridBase.Tree"/> property.</summary>
 	public class Node {
 
 		Row _row;	// row that represents this node

@@ -306,7 +306,7 @@ namespace C1.Win.C1FlexGrid
         /// <param name="col">Column index of the cell.</param>
         /// <param name="data">Content of the cell.</param>
         /// <param name="coerce">Indicates whether the method should change the data type to match
-        /// the current <see cref="Column.DataType"/>.</param>
+        /// the current <see cref="RowCol.DataType"/>.</param>
         /// <returns>Returns true if the operation succeeded.</returns>
         public override bool SetData(int row, int col, object data, bool coerce)
         {
@@ -1027,7 +1027,7 @@ namespace C1.Win.C1FlexGrid
     }
 
     /// <summary>
-    /// Arguments supplied to the handler for the <see cref="C1FlexGrid.GridChanged"/> event.
+    /// Arguments supplied to the handler for the <see cref="C1FlexGridBase.GridChanged"/> event.
     /// </summary>
     public class GridChangedEventArgs : EventArgs
     {
