@@ -1375,7 +1375,7 @@ namespace C1.Win.C1FlexGrid {
 					return 0;
 				if (_coll == null) {
 					// Without a collection only the explicit size counts, and -1 becomes 0.
-					System.Diagnostics.Debug.WriteLine("Col: _coll", "RowCol", ((RowCol)this).GetHashCode().ToString());
+					System.Diagnostics.Debug.WriteLine("Col: _coll", "RowCol", GetHashCode().ToString());
 					return Math.Max(0, _size);
 				}
 
@@ -1396,7 +1396,7 @@ namespace C1.Win.C1FlexGrid {
 		internal int Beg {
 			get {
 				if (_coll == null) {
-					System.Diagnostics.Debug.WriteLine("Col: _coll", "RowCol", ((RowCol)this).GetHashCode().ToString());
+					System.Diagnostics.Debug.WriteLine("Col: _coll", "RowCol", GetHashCode().ToString());
 					return 0;
 				}
 				// Offsets are computed lazily; a dirty collection recomputes them before one is

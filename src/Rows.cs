@@ -320,7 +320,7 @@ namespace C1.Win.C1FlexGrid
 		[Browsable(false)]
 		public SortFlags Sort
 		{
-			get	{ return (SortFlags)(_sort); }
+			get	{ return _sort; }
 			set { _sort = value; }
 		}
 
