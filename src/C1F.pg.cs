@@ -914,7 +914,7 @@ namespace C1.Win.C1FlexGrid {
 		// ** object model
 		internal int _size;
 		internal int _offset;					// offset calculated by RowColCollection
-		internal int _dataIndex;				// case index in column (or -1 if not bound)
+		internal int _dataIndex;				// index in the data (or -1 if not bound)
 		internal RowColFlags _flags;			// used for hidden, no resize, etc
 		internal RowColCollection _coll;		// parent collection
 		internal Type _dataType;				// types are stored in columns

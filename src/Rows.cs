@@ -753,7 +753,7 @@ namespace C1.Win.C1FlexGrid
 		// fast binary search to find collection item that intersects given screen position
 		internal int GetItemAt(int pos)
 		{
-			int fixedCount=0;
+			int low=0;
 			int nItems = _items.Count;
 			int item;
 			RowCol rowcol;
@@ -772,25 +772,25 @@ namespace C1.Win.C1FlexGrid
 				return nItems-1;
 
 			// fast binary search
-			while (nItems > fixedCount) // not found condition
+			while (nItems > low) // not found condition
 			{
 				// Binary search over item start offsets; it relies on Beg growing with the index,
-				// which holds once Update has run. fixedCount is the low bound and nItems the high
+				// which holds once Update has run. low is the low bound and nItems the high
 				// bound.
-				item = (fixedCount + nItems) / 2;
+				item = (low + nItems) / 2;
 				rowcol = this[item];
 				int beg = rowcol.Beg;
 				if (beg > pos)
 					nItems = item;
 				else
-					fixedCount = item;
+					low = item;
 				// The loop stops as soon as the probed item covers the position; otherwise it runs
 				// until the bounds meet, leaving the last item whose start is at or before the
 				// position.
 				if (beg <= pos && (beg + rowcol.SizeDisplay) > pos)
 					break;
 			}
-			return fixedCount >= _items.Count ? -1 : fixedCount;
+			return low >= _items.Count ? -1 : low;
 		}
 
 		// update all rows in a collection (run when row heights change)
@@ -1455,16 +1455,16 @@ namespace C1.Win.C1FlexGrid
 			get 
 			{
 				// get all the selected columns
-				ArrayList rows = new ArrayList();
+				ArrayList cols = new ArrayList();
 				foreach (Column c in _items)
 				{
 					if (c.Selected)
-						rows.Add(c);
+						cols.Add(c);
 				}
 
 				// create a new collection
 				ColumnCollection newcol = new ColumnCollection(_grid, 0, 0, this._defaultSize);
-				newcol._items = rows;
+				newcol._items = cols;
 				return newcol; 
 			}
 		}
