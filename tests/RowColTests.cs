@@ -72,7 +72,7 @@ namespace C1FlexGrid.Tests
 			}
 		}
 
-		// GAPS 7: after Cols.RemoveRange, a column inserted afterwards shows no other column's values
+		// after Cols.RemoveRange, a column inserted afterwards shows no other column's values
 		[Fact]
 		public void InsertAfterRemoveRangeIsEmpty()
 		{
