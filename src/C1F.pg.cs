@@ -19,7 +19,7 @@ namespace C1.Win.C1FlexGrid {
 		// initialize
 		internal void Reset() {
 			// An empty rectangle erases the current marquee without drawing a new one.
-			Update(new Rectangle(0, 0, 0, 0));
+			Update(Rectangle.Empty);
 		}
 
 		// update invalidates old selection, paints new one
