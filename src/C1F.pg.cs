@@ -386,13 +386,9 @@ namespace C1.Win.C1FlexGrid {
 		/// <summary>Deletes the node and all its children.</summary>
 		public void RemoveNode()
 		{
-			// the node's row and its descendants, which follow it with subtotals above the data
-			// and precede it below
-			Point r = GetRowSpan();
-			if (r.X < 0 || r.X > _row.SafeIndex)
-				r.X = _row.SafeIndex;
-			if (r.Y < _row.SafeIndex)
-				r.Y = _row.SafeIndex;
+			// the rows of GetCellRange: the node's row and its descendants, on either side
+			CellRange rg = GetCellRange();
+			Point r = new Point(rg.r1, rg.r2);
 
 			GridModel g = _row._coll._grid;
 			bool redraw = g.Redraw;
